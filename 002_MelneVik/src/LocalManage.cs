@@ -652,6 +652,7 @@ namespace MelneVik
                         // number that has already been freed. For example, 4 moves to 3 once 3 has
                         // been removed.
                         renameChapterByKey(book.BKey, c.Offset.ToString(), new_offset.ToString());
+                        c.Offset = new_offset;
                     }
                 }
 
