@@ -510,7 +510,7 @@ namespace MelneVik
                         {
                             Directory.CreateDirectory(sPath);
                         }
-                        image.Save(path);
+                        using (FileStream stream = File.Create(path)) image.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
                     }
                     catch (System.Exception)
                     {
