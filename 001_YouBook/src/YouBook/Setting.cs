@@ -165,7 +165,7 @@ namespace YouBook
                 }
                 cb_k.DataSource = k_list;
                 cb_k.DisplayMember = "Name";
-                cb_k.ValueMember = "Val";
+                cb_k.ValueMember = "Value";
             }
         }
         private void InitTimeComboBox()
@@ -184,7 +184,7 @@ namespace YouBook
 
                 cb_Times.DataSource = k_list;
                 cb_Times.DisplayMember = "Name";
-                cb_Times.ValueMember = "Val";
+                cb_Times.ValueMember = "Value";
             }
         }
         private void SetLable()

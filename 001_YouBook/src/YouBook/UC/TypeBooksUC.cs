@@ -564,7 +564,7 @@ namespace YouBook.UC
                         // local data is removed. Book fields are read from the Tag object, not
                         // from storage.
                         main.Refresh("Travel", "清理《" + b.Title + "》");
-                        Status item = LocalManage.StatusList[4];
+                        StatusBarInfo item = LocalManage.StatusList[4];
                         main.Refresh("cleanValues", 4, b.Title);
                     }
                     LocalManage.delBook(b);
@@ -585,7 +585,7 @@ namespace YouBook.UC
                     if (main != null)
                     {
                         main.Refresh("Travel", "清理《" + b.Title + "》数据");
-                        Status item = LocalManage.StatusList[5];
+                        StatusBarInfo item = LocalManage.StatusList[5];
                         main.Refresh("cleanValues", 5, b.Title);
                     }
                     // This only clears the stored data; the book entry itself stays. Only

@@ -1,0 +1,14 @@
+namespace wk2p7D24rkA9BBKxFX
+{
+    /// <summary>
+    /// What a download progress message reports: none a book starts, font a batch of chapters
+    /// done, status a book done, all the whole queue done.
+    /// </summary>
+    internal enum ProgressState
+    {
+        none,
+        font,
+        status,
+        all
+    }
+}

@@ -1,0 +1,10 @@
+namespace Tools
+{
+    internal static class Info
+    {
+        /// <summary>
+        /// The fold state a group of the book tree starts in.
+        /// </summary>
+        internal const string LocalBook1_title = "open";
+    }
+}
