@@ -28,6 +28,14 @@ namespace Tests
             Dir = Path.Combine(Path.GetTempPath(), "youbook-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
             Directory.SetCurrentDirectory(Dir);
+            // Mono may have set LocalManage's static paths already, from the folder the run started
+            // in (a test method that reads LocalManage triggers it): point them at this folder.
+            string started = LocalManage.Path_base;
+            foreach (FieldInfo f in typeof(LocalManage).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.Name.StartsWith("Path_") && f.FieldType == typeof(string))
+                    f.SetValue(null, ((string)f.GetValue(null)).Replace(started, Dir + "\\"));
+            }
         }
 
         internal static void Reset()
