@@ -503,9 +503,9 @@ namespace MelneVik
                 result = JsonConvert.DeserializeObject<List<Book>>(YouBooks);
                 if (result != null && result.Count > 0)
                 {
-                    int len = result.Count;
                     if (isCheck)
                         CheckBookList(result);
+                    int len = result.Count;
 
                     // Books whose chapter index cannot be loaded are collected here and removed
                     // after the loop, rather than during the indexed loop; only the list entry
@@ -693,10 +693,9 @@ namespace MelneVik
                 {
                     Book b = cacheBooks[i];
                     // The flagged duplicates are removed from the list passed in, which
-                    // loadBookList then loads and saves.
+                    // loadBookList then loads and saves. Their folder is not deleted: the same
+                    // MD gives the same bkey, so it is the kept book's folder.
                     bs.Remove(b);
-                    //重复书籍删除
-                    DeleteDirectoryByKey(b.BKey);
                 }
             }
 

@@ -740,15 +740,17 @@ namespace MelneVik
                                     }
                                 }
                             }
-                            else if (nNextCount > 0)
+                            else if (nNextCount > 0 && i < uList.Count - 1 && uList[i + 1].Offset - ch.Offset == 1)
                             {
+                                // Like a prev batch, a next batch opens only on an adjacent
+                                // undownloaded chapter.
                                 pList.Add(ch);
                                 Direction = Enum_Direction.next;
                             }
                             else
                             {
-                                // Only the book's last chapter reaches this branch, and it is
-                                // requested alone.
+                                // The book's last chapter, or one whose next undownloaded
+                                // chapter is not adjacent, is requested alone.
                                 obj.ChapterList = new System.Collections.Generic.List<Chapter>();
                                 obj.ChapterList.Add(ch);
                                 obj.Direction = Enum_Direction.none;
