@@ -21,14 +21,6 @@ namespace Tests
     /// </summary>
     public class DownloadTests
     {
-        static MainFrm Open()
-        {
-            MainFrm main = null;
-            Ui.Do(() => { main = new MainFrm(); main.Show(); });
-            Ui.WaitFor(() => main.ShownInterface == 1);
-            return main;
-        }
-
         static BooksTree Tree(MainFrm main)
         {
             return Ui.Field<BooksTree>(main.bookListUC, "booksTree1");
@@ -59,7 +51,7 @@ namespace Tests
             TestEnv.Reset();
             using (new BookService())
             {
-                MainFrm main = Open();
+                MainFrm main = Ui.ShowMain();
                 try
                 {
                     // The add button of the book list shows the search interface.
@@ -99,7 +91,7 @@ namespace Tests
             TestEnv.Reset();
             using (BookService service = new BookService())
             {
-                MainFrm main = Open();
+                MainFrm main = Ui.ShowMain();
                 try
                 {
                     BookDownloader.EnqueueBooks(new List<string> { "bk1002" });
@@ -158,7 +150,7 @@ namespace Tests
             TestEnv.Reset();
             TestEnv.AddBook("bk1001", "青云剑主", "玄幻", 3, true);
             BookService service = new BookService();
-            MainFrm main = Open();
+            MainFrm main = Ui.ShowMain();
             try
             {
                 Ui.Do(() => main.Refresh("setf2bookinterface", 2));

@@ -22,14 +22,6 @@ namespace Tests
     {
         const string NotDownloaded = "本章还没有下载，请先更新这本书。";
 
-        static MainFrm Open()
-        {
-            MainFrm main = null;
-            Ui.Do(() => { main = new MainFrm(); main.Show(); });
-            Ui.WaitFor(() => main.ShownInterface == 1);
-            return main;
-        }
-
         static LayeredListBox Chapters(MainFrm main)
         {
             return Ui.Field<LayeredListBox>(main.chapterListUC, "Listbox");
@@ -80,7 +72,7 @@ namespace Tests
             // Chapter 5 is listed but its text is not downloaded.
             File.Delete(Path.Combine(TestEnv.BookDir(book), "5"));
             book.ChapterList[4].DownTicks = 0;
-            MainFrm main = Open();
+            MainFrm main = Ui.ShowMain();
             try
             {
                 // The shelf card's 开始阅读 button opens the book at its first chapter.
@@ -125,7 +117,7 @@ namespace Tests
                 string own = (string)qy["chapters"][0]["text"][0];
                 string other = (string)qy["sources"][0]["chapters"][0]["text"][0];
                 Assert.NotEqual(own, other);
-                MainFrm main = Open();
+                MainFrm main = Ui.ShowMain();
                 try
                 {
                     BookDownloader.EnqueueBooks(new List<string> { "bk1001", "bk1003" });
@@ -169,7 +161,7 @@ namespace Tests
             Book book = TestEnv.AddBook("m2", "乙书", "都市", 5, true);
             book.lastReadOffSet = 3;
             LocalManage.SaveBooks();
-            MainFrm main = Open();
+            MainFrm main = Ui.ShowMain();
             try
             {
                 Ui.Do(() => main.Refresh("Opening", true, "m2", true));

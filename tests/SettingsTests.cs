@@ -48,21 +48,13 @@ namespace Tests
             });
         }
 
-        static MainFrm ShowMain()
-        {
-            MainFrm main = null;
-            Ui.Do(() => { main = new MainFrm(); main.Show(); });
-            Ui.WaitFor(() => main.ShownInterface == 1);
-            return main;
-        }
-
         [Fact]
         public void SettingsDialogSavesOnOkAppliesAtOnceAndCancelKeepsValues()
         {
             IniCfg c = LocalManage.Cfg;
             c.EnableKeys = false; c.Key = 70; c.Modifier = 3; c.AutoUpdate = false; c.Times = 60; c.DoHide = false; c.Speed = 55;
             LocalManage.saveCfg();
-            MainFrm main = ShowMain();
+            MainFrm main = Ui.ShowMain();
             try
             {
                 Assert.False(Ui.Get(() => main.updateTimer.Enabled));
@@ -148,7 +140,7 @@ namespace Tests
             // speed 250 is beyond the track bar (the setting clamps it to 100).
             File.WriteAllText(IniPath, "[HotKey]\r\nEnable=True\r\nKey=200\r\nModifier=16\r\n[AutoUpdate]\r\nEnable=True\r\nInterval=90\r\n[AutoScroll]\r\nSpeed=250\r\n");
             LocalManage.loadCfg();
-            MainFrm main = ShowMain();
+            MainFrm main = Ui.ShowMain();
             try
             {
                 bool returned = false;
@@ -173,7 +165,7 @@ namespace Tests
         [Fact]
         public void CloseButtonHidesOrMinimisesAndTrayExitEnds()
         {
-            MainFrm main = ShowMain();
+            MainFrm main = Ui.ShowMain();
             try
             {
                 ToolStripItemCollection tray = Ui.Get(() => main.trayIcon.ContextMenuStrip.Items);

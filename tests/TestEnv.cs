@@ -206,6 +206,17 @@ namespace Tests
         }
 
         /// <summary>
+        /// Creates and shows the main window on the UI thread, and waits for its shelf.
+        /// </summary>
+        internal static YouBook.MainFrm ShowMain()
+        {
+            YouBook.MainFrm main = null;
+            Do(() => { main = new YouBook.MainFrm(); main.Show(); });
+            WaitFor(() => main.ShownInterface == 1);
+            return main;
+        }
+
+        /// <summary>
         /// Moves the pointer onto a control of a list box and clicks it (clicks 1) or double
         /// clicks it (2), the way the list box receives real mouse input. Call on the UI thread.
         /// </summary>
