@@ -155,6 +155,39 @@ namespace Tests
         }
 
         [Fact]
+        public void AutoScrollReachesTheEndOfWrappedText()
+        {
+            TestEnv.Reset();
+            Book book = TestEnv.AddBook("m3", "丙书", "玄幻", 1, true);
+            string paragraph = string.Concat(Enumerable.Repeat("山门外的雨下了一整夜，少年背着锈剑走过长长的石阶。", 4));
+            LocalManage.saveChapterByKey(book.BKey, "1", string.Join("<br/>", Enumerable.Repeat(paragraph, 4)));
+            LocalManage.Cfg.Speed = 100;
+            MainFrm main = Ui.ShowMain();
+            try
+            {
+                Ui.Do(() => main.Refresh("Opening", true, "m3", true));
+                Ui.WaitFor(() => main.lblChapterTitle.Text == "丙书第1章");
+                // At the opening size both reading buttons lie inside the reading bar.
+                Assert.True(Ui.Get(() => main.btnAutoScroll.Right <= main.btnAutoScroll.Parent.ClientSize.Width));
+                Ui.Do(() => main.btnAutoScroll.PerformClick());
+                Ui.WaitFor(() => !main.scrollTimer.Enabled, 30000);
+                Ui.Do(() =>
+                {
+                    Label text = main.lblText;
+                    int measured = TextRenderer.MeasureText(text.Text, text.Font, new System.Drawing.Size(text.Width, 0), TextFormatFlags.WordBreak).Height;
+                    Assert.True(measured > 3 * text.Font.Height, "the text wraps to many lines");
+                    Assert.True(text.Height >= measured, text.Height + " < " + measured);
+                    // Scrolled to the end: the label's bottom is in view.
+                    Assert.True(-main.textPanel.AutoScrollPosition.Y > 0 && text.Bottom <= main.textPanel.ClientSize.Height);
+                });
+            }
+            finally
+            {
+                Ui.Do(() => main.ExitProgram());
+            }
+        }
+
+        [Fact]
         public void ChapterListFilterAndOrder()
         {
             TestEnv.Reset();
