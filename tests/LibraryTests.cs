@@ -267,6 +267,19 @@ namespace Tests
             Assert.Equal(2, alls);
             Assert.Equal(0, th.allCount);
             Assert.Equal(0, th.finishedCount);
+
+            // A job that throws, the last of its batch, still ends the batch.
+            th.QueueWorkItem(new Amib.Threading.Func<int, object>(n => { throw new InvalidOperationException("job " + n); }), 20);
+            TestEnv.WaitFor(() => Volatile.Read(ref alls) == 3);
+            Assert.Equal(9, ones);
+            Assert.Equal(0, th.allCount);
+            Assert.Equal(0, th.finishedCount);
+
+            // Made with StartSuspended false, a helper runs its jobs without Start.
+            int ran = 0;
+            ThreadHelp running = new ThreadHelp(null, r => Interlocked.Increment(ref ran), null, 1, false);
+            running.QueueWorkItem(new Amib.Threading.Func<int, object>(n => n), 1);
+            TestEnv.WaitFor(() => Volatile.Read(ref ran) == 1);
         }
 
         [Fact]

@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using MelneVik;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -155,6 +158,55 @@ namespace Tests
                 Assert.False(OnlineGet.getOneSimilar("bk1003", b.ChapterList.Last().CMD));
                 Assert.Equal("", LocalManage.loadChapterByMD("bk1003", b.ChapterList.Last().Offset.ToString()));
             }
+        }
+
+        [Fact]
+        public void NewBookInfoLeavesOutReplyWithoutBookAndSavesCoverThatIsNoImage()
+        {
+            TestEnv.Reset();
+            string menu = "{\"update\":\"all\",\"chapter\":[{\"name\":\"第一章\",\"cmd\":\"x-c1\",\"url\":\"x-u1\"}],\"book\":{\"md\":\"\",\"book\":\"无名书\"}}";
+            using (Serve(path => path == "/api/app/menu" ? menu : "not a picture"))
+            {
+                // The reply's book carries no MD: nothing to store, and no failure.
+                Assert.False(OnlineGet.newBookInfo("x1"));
+                Assert.Empty(LocalManage.Books);
+
+                // The cover's address answers with bytes that are no picture: the built-in cover
+                // is saved and the book is stored.
+                menu = menu.Replace("\"md\":\"\"", "\"md\":\"x1\",\"picurl\":\"http://k.sogou.com/cover/x1.png?v=1\"");
+                Assert.True(OnlineGet.newBookInfo("x1"));
+                Book b = LocalManage.getByMd("x1");
+                Assert.Equal(new[] { "x-c1" }, b.ChapterList.Select(c => c.CMD));
+                Assert.True(File.Exists(Path.Combine(TestEnv.BookDir(b), "logo.jpg")));
+            }
+        }
+
+        /// <summary>
+        /// A service on a free port, set as the proxy, that answers every request with the text
+        /// reply gives for its path: replies the stand-in service never sends.
+        /// </summary>
+        static IDisposable Serve(Func<string, string> reply)
+        {
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://*:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = listener.GetContext(); } catch (Exception) { return; }
+                    byte[] body = Encoding.UTF8.GetBytes(reply(ctx.Request.Url.AbsolutePath));
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            return listener;
         }
 
         static JObject Catalogue(BookService service)

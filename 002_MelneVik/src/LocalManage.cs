@@ -236,10 +236,10 @@ namespace MelneVik
         public static string getWatchString(TimeSpan ts)
         {
             // Any leftover milliseconds round the seconds up, so 1 minute 4.2 seconds shows as
-            // 1分5秒.
-            int Seconds = ts.Seconds;
+            // 1分5秒, and 59.5 seconds carries into the next minute as 1分0秒.
             if (ts.Milliseconds > 0)
-                Seconds += 1;
+                ts = TimeSpan.FromSeconds(Math.Ceiling(ts.TotalSeconds));
+            int Seconds = ts.Seconds;
             // The hour form is used only when the Hours component is non-zero, and the minute form
             // only when Minutes is non-zero; otherwise just seconds are shown.
             if (ts.Hours > 0)
@@ -1025,7 +1025,7 @@ namespace MelneVik
                     }
                     finally
                     {
-                        if (userFileVersion[0] <= userFileVersion[0] && userFileVersion[1] < 3)
+                        if (userFileVersion[0] <= 0 && userFileVersion[1] < 3)
                         {
                             isCheck = true;
                         }
@@ -1036,7 +1036,7 @@ namespace MelneVik
             // The shelf is replaced as a whole by what is loaded from disk.
             Books = loadBookList(isCheck);
 
-            if (fileVersion.FileMajorPart >= userFileVersion[0] && fileVersion.FileMinorPart >= userFileVersion[1] && fileVersion.FileBuildPart >= userFileVersion[2] && fileVersion.FilePrivatePart >= userFileVersion[3])
+            if (new Version(fileVersion.FileMajorPart, fileVersion.FileMinorPart, fileVersion.FileBuildPart, fileVersion.FilePrivatePart) >= new Version(userFileVersion[0], userFileVersion[1], userFileVersion[2], userFileVersion[3]))
             {
                 Cfg.MyFileVersion = fileVersion.FileVersion;
                 saveCfg();

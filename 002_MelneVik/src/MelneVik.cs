@@ -3,9 +3,10 @@
  * have finished, and reports each finish to caller-supplied callbacks. Every QueueWorkItem
  * overload hands the job to the pool and raises allCount. The pool is set up so that
  * workItemCallback runs after every item, cancelled or not; it raises finishedCount and calls
- * oneFinish or cancleWork. When the two counts meet, both are reset to zero and allFinish fires,
- * so a new batch is counted from scratch. Queued jobs wait until Start is called, and StopByWait
- * and StopNoWait cancel the pool only while a batch is still open.
+ * oneFinish or cancleWork. When the two counts meet, the batch is taken off both and allFinish
+ * fires, so a new batch is counted from scratch. Queued jobs wait until Start is called, unless
+ * the pool was made with StartSuspended false, and StopByWait and StopNoWait cancel the pool
+ * only while a batch is still open.
  */
 using System;
 using Amib.Threading;
@@ -56,8 +57,8 @@ namespace MelneVik
         private SmartThreadPool stp { get; set; }
 
         /// <summary>
-        /// Number of items queued in the current batch; workItemCallback sets it back to zero when
-        /// finishedCount catches up with it.
+        /// Number of items queued in the current batch; workItemCallback takes the batch off it
+        /// when finishedCount catches up with it.
         /// </summary>
         private int m_all = 0;
         /// <summary>
@@ -74,6 +75,10 @@ namespace MelneVik
         /// items included.
         /// </summary>
         private int m_finish = 0;
+        /// <summary>
+        /// Makes the check that ends a batch and the taking off of its counts one step.
+        /// </summary>
+        private readonly object countLock = new object();
         /// <summary>
         /// 完成了的工作数
         /// </summary>
@@ -96,67 +101,68 @@ namespace MelneVik
 
         #region 封装结果为 WorkItemCallback
         /// <summary>
-        /// Every overload below follows the same pattern: pass the arguments unchanged to the pool,
-        /// then add one to allCount so the batch waits for one more completion.
+        /// Every overload below follows the same pattern: add one to allCount so the batch waits
+        /// for one more completion, then pass the arguments unchanged to the pool. Counting first
+        /// keeps an item that finishes at once on a started pool from ending the batch early.
         /// </summary>
         public void QueueWorkItem(WorkItemCallback callback)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(callback);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem(WorkItemCallback callback, WorkItemPriority workItemPriority)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(callback, workItemPriority);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem(WorkItemInfo workItemInfo, WorkItemCallback callback)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(workItemInfo, callback);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem(WorkItemCallback callback, Object state)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(callback, state);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem(WorkItemCallback callback, Object state, WorkItemPriority workItemPriority)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(callback, state, workItemPriority);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem(WorkItemInfo workItemInfo, WorkItemCallback callback, Object state)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(workItemInfo, callback, state);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem(WorkItemCallback callback, object state, PostExecuteWorkItemCallback postExecuteWorkItemCallback)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(callback, state, postExecuteWorkItemCallback);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem(WorkItemCallback callback, object state, PostExecuteWorkItemCallback postExecuteWorkItemCallback, WorkItemPriority workItemPriority)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(callback, state, postExecuteWorkItemCallback, workItemPriority);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem(WorkItemCallback callback, object state, PostExecuteWorkItemCallback postExecuteWorkItemCallback, CallToPostExecute callToPostExecute)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(callback, state, postExecuteWorkItemCallback, callToPostExecute);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem(WorkItemCallback callback, object state, PostExecuteWorkItemCallback postExecuteWorkItemCallback, CallToPostExecute callToPostExecute, WorkItemPriority workItemPriority)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(callback, state, postExecuteWorkItemCallback, callToPostExecute, workItemPriority);
-            this.allCount += 1;
         }
         #endregion
 
@@ -167,35 +173,35 @@ namespace MelneVik
         /// </summary>
         public void QueueWorkItem(Amib.Threading.Action action)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(action);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem<T>(System.Action<T> action, T arg)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(action, arg);
-            this.allCount += 1;
         }
 
 
         public void QueueWorkItem<T1, T2>(Amib.Threading.Action<T1, T2> action, T1 arg1, T2 arg2)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(action, arg1, arg2);
-            this.allCount += 1;
         }
 
 
         public void QueueWorkItem<T1, T2, T3>(Amib.Threading.Action<T1, T2, T3> action, T1 arg1, T2 arg2, T3 arg3)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(action, arg1, arg2, arg3);
-            this.allCount += 1;
         }
 
 
         public void QueueWorkItem<T1, T2, T3, T4>(Amib.Threading.Action<T1, T2, T3, T4> action, T1 arg1, T2 arg2, T3 arg3, T4 arg4)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(action, arg1, arg2, arg3, arg4);
-            this.allCount += 1;
         }
         #endregion
 
@@ -206,32 +212,32 @@ namespace MelneVik
         /// </summary>
         public void QueueWorkItem<TResult>(Amib.Threading.Func<TResult> func)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(func);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem<T, TResult>(Amib.Threading.Func<T, TResult> func, T arg)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(func, arg);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem<T1, T2, TResult>(Amib.Threading.Func<T1, T2, TResult> func, T1 arg1, T2 arg2)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(func, arg1, arg2);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem<T1, T2, T3, TResult>(Amib.Threading.Func<T1, T2, T3, TResult> func, T1 arg1, T2 arg2, T3 arg3)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(func, arg1, arg2, arg3);
-            this.allCount += 1;
         }
 
         public void QueueWorkItem<T1, T2, T3, T4, TResult>(Amib.Threading.Func<T1, T2, T3, T4, TResult> func, T1 arg1, T2 arg2, T3 arg3, T4 arg4)
         {
+            System.Threading.Interlocked.Increment(ref this.m_all);
             this.stp.QueueWorkItem(func, arg1, arg2, arg3, arg4);
-            this.allCount += 1;
         }
         #endregion
 
@@ -320,38 +326,54 @@ namespace MelneVik
         {
             // Runs on a pool thread after each item, cancelled or not, because Init_STP sets
             // CallToPostExecute for both cases; the finish is counted before any callback runs.
-            this.finishedCount += 1;
+            System.Threading.Interlocked.Increment(ref this.m_finish);
 
-            Exception e = null;
-            wir.GetResult(out e);
-            // An exception thrown by the job is rethrown here, so for that item none of the
-            // callbacks below run and the batch check is skipped.
-            if (e != null) throw e;
-            // The per-item callback is chosen by what wir.Cancel() returns: false leads to
-            // oneFinish and true to cancleWork, and each is skipped when null.
-            if (!wir.Cancel())
+            try
             {
-                if (this.oneFinish != null)
-                    this.oneFinish(wir.Result);
+                Exception e = null;
+                wir.GetResult(out e);
+                // An exception thrown by the job is rethrown here, so for that item neither
+                // per-item callback runs; the batch check below still does.
+                if (e != null) throw e;
+                // The per-item callback is chosen by what wir.Cancel() returns: false leads to
+                // oneFinish and true to cancleWork, and each is skipped when null.
+                if (!wir.Cancel())
+                {
+                    if (this.oneFinish != null)
+                        this.oneFinish(wir.Result);
+                }
+                else
+                {
+                    if (this.cancleWork != null)
+                        this.cancleWork(wir.Result);
+                }
             }
-            else
+            finally
             {
-                if (this.cancleWork != null)
-                    this.cancleWork(wir.Result);
-            }
-            #region 线程记数型
-            // Example: three queued items give allCount 3; the third completion brings
-            // finishedCount to 3, both counters are zeroed, then allFinish receives that third
-            // item's Result. Zeroing before the call lets allFinish queue a new batch that is
-            // counted from zero.
-            if (this.allCount == this.finishedCount)
-            {
-                this.finishedCount = 0;
-                this.allCount = 0;
-                if (this.allFinish != null)
+                #region 线程记数型
+                // Example: three queued items give allCount 3; the third completion brings
+                // finishedCount to 3, the batch of 3 is taken off both counters, then allFinish
+                // receives that third item's Result. Taking it off before the call lets allFinish
+                // queue a new batch that is counted from zero. The check and the take-off are one
+                // step, so two items finishing together end the batch once.
+                int batch;
+                lock (this.countLock)
+                {
+                    batch = this.allCount;
+                    if (batch > 0 && batch == this.finishedCount)
+                    {
+                        System.Threading.Interlocked.Add(ref this.m_finish, -batch);
+                        System.Threading.Interlocked.Add(ref this.m_all, -batch);
+                    }
+                    else
+                    {
+                        batch = 0;
+                    }
+                }
+                if (batch > 0 && this.allFinish != null)
                     this.allFinish(wir.Result);
+                #endregion
             }
-            #endregion
         }
 
         /// <summary>
@@ -375,7 +397,7 @@ namespace MelneVik
             STP.FillStateWithArgs = true;
             STP.MinWorkerThreads = 1;       //线程池中最少的线程数量
             STP.PostExecuteWorkItemCallback = new PostExecuteWorkItemCallback(this.workItemCallback);  //线程执行完毕后，做什么
-            STP.StartSuspended = true;       //线程要扔进线程池时挂起
+            STP.StartSuspended = StartSuspended;       //线程要扔进线程池时挂起
             return new SmartThreadPool(STP);
         }
     }

@@ -240,8 +240,8 @@ namespace MelneVik
         }
         /// <summary>
         /// Downloads raw bytes and decodes them as an image, returning null when the status is not
-        /// OK or no bytes came back. The current ticks appended to the URL make each request URL
-        /// distinct.
+        /// OK, no bytes came back or the bytes are not an image. The current ticks appended to the
+        /// URL make each request URL distinct.
         /// </summary>
         public static System.Drawing.Image getImg(string imgUrl, int second)
         {          
@@ -255,7 +255,13 @@ namespace MelneVik
             if (result.StatusCode == HttpStatusCode.OK && result.ResultByte != null)
             {
                 MemoryStream ms = new MemoryStream(result.ResultByte); 
-                img = System.Drawing.Image.FromStream(ms);
+                try
+                {
+                    img = System.Drawing.Image.FromStream(ms);
+                }
+                catch (ArgumentException)
+                {
+                }
             }
             return img;
         }
@@ -322,7 +328,7 @@ namespace MelneVik
             }           
             if (!string.IsNullOrEmpty(keywords))
             {              
-                string url = string.Format(strUrl ,keywords,pageno);
+                string url = string.Format(strUrl ,Uri.EscapeDataString(keywords),pageno);
                 ret = getJson<searchResult>(url,second);
             }
             return ret;
@@ -355,7 +361,7 @@ namespace MelneVik
             string strUrl = "http://k.sogou.com/api/app/menu?md={0}&c4.title={1}&c4.cmd={2}&c5.title={3}&c5.cmd={4}&c6.title={5}&c6.cmd={6}";
             if (!string.IsNullOrEmpty(md) && lastThree.Count == 3)
             {
-                string url = string.Format(strUrl, md,lastThree[0].Title,lastThree[0].CMD,lastThree[1].Title,lastThree[1].CMD,lastThree[2].Title,lastThree[2].CMD);
+                string url = string.Format(strUrl, md,Uri.EscapeDataString(lastThree[0].Title),lastThree[0].CMD,Uri.EscapeDataString(lastThree[1].Title),lastThree[1].CMD,Uri.EscapeDataString(lastThree[2].Title),lastThree[2].CMD);
                 ret = getJson<BookInfo>(url);
             }
             return ret;
@@ -466,7 +472,7 @@ namespace MelneVik
             string strUrl = "http://k.sogou.com/api/app/chapter?md={0}&c4.title={1}&c4.cmd={2}&c5.title={3}&c5.cmd={4}&c6.title={5}&c6.cmd={6}&count={7}";
             if (!string.IsNullOrEmpty(md) && nextThree.Count== 3)
             {
-                string url = string.Format(strUrl, md, nextThree[0].Title,nextThree[0].CMD,nextThree[1].Title,nextThree[1].CMD,nextThree[2].Title,nextThree[2].CMD,count);
+                string url = string.Format(strUrl, md, Uri.EscapeDataString(nextThree[0].Title),nextThree[0].CMD,Uri.EscapeDataString(nextThree[1].Title),nextThree[1].CMD,Uri.EscapeDataString(nextThree[2].Title),nextThree[2].CMD,count);
                 ret = getJsonAndHtml(url);
             }
             return ret;
@@ -481,7 +487,7 @@ namespace MelneVik
             string strUrl = "http://k.sogou.com/api/app/chapter?md={0}&c3.title={1}&c3.cmd={2}&c2.title={3}&c2.cmd={4}&c1.title={5}&c1.cmd={6}&count={7}";
             if (!string.IsNullOrEmpty(md) && preThree.Count== 3)
             {
-                string url = string.Format(strUrl, md,preThree[2].Title, preThree[2].CMD, preThree[1].Title,preThree[1].CMD ,preThree[0].Title,preThree[0].CMD,count);
+                string url = string.Format(strUrl, md,Uri.EscapeDataString(preThree[2].Title), preThree[2].CMD, Uri.EscapeDataString(preThree[1].Title),preThree[1].CMD ,Uri.EscapeDataString(preThree[0].Title),preThree[0].CMD,count);
                 ret = getJsonAndHtml(url);
             }
             return ret;
@@ -514,6 +520,10 @@ namespace MelneVik
                     }
                     catch (System.Exception)
                     {
+                    }
+                    finally
+                    {
+                        image.Dispose();
                     }
                 }
             }
@@ -553,8 +563,9 @@ namespace MelneVik
                     //封面
                     DownCover(book);  
                     // Any other update value leaves the chapter list untouched, though the cover
-                    // step above has already run.
-                    if (info.update == "append" || info.update == "all")
+                    // step above has already run. A book not stored whose reply carries no MD has
+                    // nothing to merge into, so it is left out.
+                    if (book != null && (info.update == "append" || info.update == "all"))
                     {
                         System.Collections.Generic.List<Chapter> list = new System.Collections.Generic.List<Chapter>();
                         System.Collections.Generic.List<Chapter> APIList = info.chapter;
