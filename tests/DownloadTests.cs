@@ -145,6 +145,38 @@ namespace Tests
         }
 
         [Fact]
+        public void QueueDownloadsEachBookOnceAndGoesOnPastBooksThatFail()
+        {
+            TestEnv.Reset();
+            using (new BookService())
+            {
+                MainFrm main = Ui.ShowMain();
+                try
+                {
+                    // Two books queued one right after the other: each is fetched once, in turn.
+                    BookDownloader.EnqueueBooks(new List<string> { "bk1002" });
+                    BookDownloader.EnqueueBooks(new List<string> { "bk1003" });
+                    WaitForEnd(main, 8 + 9);
+                    Assert.Equal(new[] { "bk1002", "bk1003" }, LocalManage.Books.Select(b => b.MD));
+
+                    // A book the service does not know, then one whose folder cannot be made (a
+                    // file stands in its place): each ends, and the book after it is downloaded.
+                    BookDownloader.EnqueueBooks(new List<string> { "bk0000", "bk1004" });
+                    WaitForEnd(main, 8);
+                    File.WriteAllText(TestEnv.BookDir(new Book { MD = "bk1005" }), "");
+                    Ui.Do(() => main.statusMessage.Text = "");
+                    BookDownloader.EnqueueBooks(new List<string> { "bk1005", "bk1006" });
+                    WaitForEnd(main, 8);
+                    Assert.All(LocalManage.getByMd("bk1006").ChapterList, c => Assert.True(c.DownTicks > 0));
+                }
+                finally
+                {
+                    Ui.Do(() => main.ExitProgram());
+                }
+            }
+        }
+
+        [Fact]
         public void SearchErrorPaths()
         {
             TestEnv.Reset();

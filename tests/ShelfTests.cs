@@ -142,6 +142,17 @@ namespace Tests
                 Assert.Equal(30 + 2 * 35, g.Height);
                 Assert.Equal(y, next.Location.Y);
             });
+
+            // A book added to the tree on its own shows in its group: row, count and height.
+            TestEnv.AddBook("tr4", "新加书", "仙侠", 1, true);
+            Ui.Do(() =>
+            {
+                DuiBaseControl g = tree.getGroupByName(Xian);
+                tree.AddOrSetItem("tr4", true);
+                Assert.Equal("tr1,tr2,tr4", RowMds(g));
+                Assert.Equal("3  ", ((DuiLabel)g.Controls[0].Controls[1]).Text);
+                Assert.Equal(30 + 3 * 35, g.Height);
+            });
             Ui.Do(() => main.ExitProgram());
         }
 

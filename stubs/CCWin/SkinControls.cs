@@ -81,6 +81,8 @@ namespace CCWin.SkinControl
 
     public class SkinContextMenuStrip : ContextMenuStrip
     {
+        public SkinContextMenuStrip() { }
+        public SkinContextMenuStrip(System.ComponentModel.IContainer container) : base(container) { }
         public Color Arrow { get; set; }
         public Color Back { get; set; }
         public Color Base { get; set; }

@@ -88,6 +88,16 @@ namespace Downloader
                     OnBookDownloaded(dr);
                 }
             }
+            else
+            {
+                // A book that cannot be found even after fetching its info ends at once with
+                // nothing new, so the queue still advances.
+                LocalManage.StatusList[2].finishCount = 0;
+                DownResult dr = new DownResult();
+                dr.Book.MD = md;
+                dr.count = -1;
+                OnBookDownloaded(dr);
+            }
         }
 
         public static DownResult DownloadChapters(ChapterDownObject cdo)
@@ -327,13 +337,24 @@ namespace Downloader
         private static void StartQueue()
         {
             // Only the head of the queue is started, and only if it is not already running, so
-            // repeated calls do not launch a second download.
-            if (downQueue.Count > 0 && !downQueue[0].IsDownloading)
+            // repeated calls do not launch a second download. The head is checked and marked as
+            // downloading under the lock, so two calls close together start it once.
+            List<BookDownObject> bdos;
+            Monitor.Enter(bdos = downQueue);
+            try
             {
-                queueThread = new ThreadHelp(null, null, null, 1);
+                if (downQueue.Count > 0 && !downQueue[0].IsDownloading)
+                {
+                    downQueue[0].IsDownloading = true;
+                    queueThread = new ThreadHelp(null, null, null, 1);
 
-                queueThread.QueueWorkItem(new Amib.Threading.Action(DownloadNextBook));
-                queueThread.Start();
+                    queueThread.QueueWorkItem(new Amib.Threading.Action(DownloadNextBook));
+                    queueThread.Start();
+                }
+            }
+            finally
+            {
+                Monitor.Exit(bdos);
             }
         }
 
@@ -342,11 +363,10 @@ namespace Downloader
         /// </summary>
         private static void DownloadNextBook()
         {
+            // The head is read before taking the lock.
+            BookDownObject bdo = downQueue[0];
             try
             {
-                // The head is read before taking the lock.
-                BookDownObject bdo = downQueue[0];
-
                 List<BookDownObject> bdos;
                 Monitor.Enter(bdos = downQueue);
                 try
@@ -362,9 +382,14 @@ namespace Downloader
             }
             catch (Exception ex)
             {
-                // Errors are reported rather than rethrown; the book stays at the head marked as
-                // downloading, so it is not started again.
+                // Errors are reported rather than rethrown; the book then ends with nothing new,
+                // so it leaves the queue and the next one starts.
                 Utils.SHxjfkAYRH(StringTable.LookupTable.VFrKCi2oL1(1118), LocalManage.ErrorMessage(ex));
+                LocalManage.StatusList[2].finishCount = 0;
+                DownResult dr = new DownResult();
+                dr.Book.MD = bdo.Md;
+                dr.count = -1;
+                OnBookDownloaded(dr);
             }
         }
 

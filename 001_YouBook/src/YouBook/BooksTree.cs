@@ -338,6 +338,9 @@ namespace YouBook
             }
             if (needRefresh)
             {
+                // A book added on its own also updates its group's count and height;
+                // AddOrSetGroup does this once for all its books.
+                refreshGroupInfo(group.Controls[0]);
                 RefreshList();
                 Application.DoEvents();
             }

@@ -24,11 +24,14 @@ namespace YouBook.Startup
 				YouBook.SplashForm SplashForm = new YouBook.SplashForm();
 				YouBook.SplashApplicationContext context = new YouBook.SplashApplicationContext(MainForm, SplashForm, 0);
 				Application.Run(context);
+				// Released only once the program ends, which also keeps the mutex alive while it runs.
+				complex.ReleaseMutex();
 			}
 			else
 			{
 				Application.Exit();
 			}
+			complex.Dispose();
 		}
 		private static void SetUserFontEnabled()
 		{

@@ -665,7 +665,7 @@ namespace YouBook.UC
         void SaveBook(Book b)
         {
             // Writes the chapter list by the book key, then the whole book collection.
-            LocalManage.saveCsByKey(book.BKey, book.ChapterList);
+            LocalManage.saveCsByKey(b.BKey, b.ChapterList);
             LocalManage.SaveBooks();
         }
 
@@ -811,12 +811,13 @@ namespace YouBook.UC
 
 		void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ChapterListUC));
             this.Listbox = new LayeredSkin.Controls.LayeredListBox();
             this.layeredPanel1 = new LayeredSkin.Controls.LayeredPanel();
             this.btnOrderBy = new CCWin.SkinControl.SkinButton();
             this.btnSelectMenu = new CCWin.SkinControl.SkinButton();
-            this.SelectMenuItem = new CCWin.SkinControl.SkinContextMenuStrip();
+            this.SelectMenuItem = new CCWin.SkinControl.SkinContextMenuStrip(this.components);
             this.最近更新2ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.阅读进度2ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.阅读位置2ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();

@@ -28,8 +28,9 @@ namespace YouBook.UC
         /// </summary>
         private void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TypeBooksUC));
-            this.filterMenu = new CCWin.SkinControl.SkinContextMenuStrip();
+            this.filterMenu = new CCWin.SkinControl.SkinContextMenuStrip(this.components);
             this.menuAll = new System.Windows.Forms.ToolStripMenuItem();
             this.menuUnread = new System.Windows.Forms.ToolStripMenuItem();
             this.menuRead = new System.Windows.Forms.ToolStripMenuItem();
