@@ -90,14 +90,23 @@ namespace Downloader
             }
             else
             {
-                // A book that cannot be found even after fetching its info ends at once with
-                // nothing new, so the queue still advances.
-                LocalManage.StatusList[2].finishCount = 0;
-                DownResult dr = new DownResult();
-                dr.Book.MD = md;
-                dr.count = -1;
-                OnBookDownloaded(dr);
+                // A book that cannot be found even after fetching its info ends at once, so the
+                // queue still advances.
+                EndWithNothingNew(md);
             }
+        }
+
+        /// <summary>
+        /// Ends a book that brought no chapters (count -1) without a stored Book to report, so
+        /// the queue moves on to the next book.
+        /// </summary>
+        private static void EndWithNothingNew(string md)
+        {
+            LocalManage.StatusList[2].finishCount = 0;
+            DownResult dr = new DownResult();
+            dr.Book.MD = md;
+            dr.count = -1;
+            OnBookDownloaded(dr);
         }
 
         public static DownResult DownloadChapters(ChapterDownObject cdo)
@@ -385,11 +394,7 @@ namespace Downloader
                 // Errors are reported rather than rethrown; the book then ends with nothing new,
                 // so it leaves the queue and the next one starts.
                 Utils.SHxjfkAYRH(StringTable.LookupTable.VFrKCi2oL1(1118), LocalManage.ErrorMessage(ex));
-                LocalManage.StatusList[2].finishCount = 0;
-                DownResult dr = new DownResult();
-                dr.Book.MD = bdo.Md;
-                dr.count = -1;
-                OnBookDownloaded(dr);
+                EndWithNothingNew(bdo.Md);
             }
         }
 
