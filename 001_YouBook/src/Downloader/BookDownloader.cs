@@ -5,15 +5,15 @@ using System.Threading;
 using Amib.Threading;
 using YouBook;
 using MelneVik;
-using ProgressState = wk2p7D24rkA9BBKxFX.ProgressState;
 
 namespace Downloader
 {
     internal class BookDownloader
     {
         internal static BasicFrm MainForm;
-        internal static string InitialText = StringTable.LookupTable.VFrKCi2oL1(1138);
-        internal static bool IsBusy = false;
+        // Set at start: the font looked for, and whether the first font looked up is installed.
+        internal static string FontName = StringTable.LookupTable.VFrKCi2oL1(1138);
+        internal static bool IsFontInstalled = false;
 
         private static ThreadHelp chapterThread;
         private static ThreadHelp queueThread;
@@ -393,7 +393,7 @@ namespace Downloader
             {
                 // Errors are reported rather than rethrown; the book then ends with nothing new,
                 // so it leaves the queue and the next one starts.
-                Utils.SHxjfkAYRH(StringTable.LookupTable.VFrKCi2oL1(1118), LocalManage.ErrorMessage(ex));
+                Utils.ReportError(StringTable.LookupTable.VFrKCi2oL1(1118), LocalManage.ErrorMessage(ex));
                 EndWithNothingNew(bdo.Md);
             }
         }

@@ -1,4 +1,4 @@
-namespace wk2p7D24rkA9BBKxFX
+namespace Downloader
 {
     /// <summary>
     /// What a download progress message reports: none a book starts, font a batch of chapters

@@ -264,9 +264,8 @@ namespace YouBook
                 lblName.Width = Width - 80;
                 lblName.Height = 18;
                 lblName.Cursor = Cursors.Hand;
-                // The name sits 2px higher when the downloader is busy at the moment the row is
-                // created. Existing rows keep their original offset.
-                if (Downloader.BookDownloader.IsBusy)
+                // The name sits 2px higher when the first font looked up at start is installed.
+                if (Downloader.BookDownloader.IsFontInstalled)
                 {
                     lblName.Location = new Point(50, 6);
                 }

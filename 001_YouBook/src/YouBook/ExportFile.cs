@@ -164,7 +164,7 @@ namespace YouBook
             catch (Exception ex)
             {
                 lblMessage.Text = "导出失败：" + ex.Message;
-                Utils.SHxjfkAYRH("ExportFile", LocalManage.ErrorMessage(ex));
+                Utils.ReportError("ExportFile", LocalManage.ErrorMessage(ex));
                 return;
             }
             lblMessage.Text = string.Format("已导出 {0} 章到 {1}", chapters.Count, target);

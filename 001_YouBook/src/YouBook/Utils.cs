@@ -9,7 +9,7 @@ namespace YouBook
         /// <summary>
         /// Reports an error: appends one dated line to error.log beside the Books folder.
         /// </summary>
-        internal static void SHxjfkAYRH(string title, string message)
+        internal static void ReportError(string title, string message)
         {
             string line = string.Format("{0:yyyy-MM-dd HH:mm:ss} {1} {2}", DateTime.Now, title, message.Replace("\r\n", " "));
             lock (typeof(Utils))

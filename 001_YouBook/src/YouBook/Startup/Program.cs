@@ -11,9 +11,8 @@ namespace YouBook.Startup
 			bool createdNew;
 			// The mutex is created already owned and named by the product name, so createdNew is
 			// false when another copy holds it and this copy exits.
-			System.Threading.Mutex complex = new System.Threading.Mutex(true, Application.ProductName, out createdNew);
-			bool instance = createdNew;
-			if(instance)
+			System.Threading.Mutex mutex = new System.Threading.Mutex(true, Application.ProductName, out createdNew);
+			if(createdNew)
 			{
 				Application.EnableVisualStyles();
 				Application.DoEvents();
@@ -25,13 +24,13 @@ namespace YouBook.Startup
 				YouBook.SplashApplicationContext context = new YouBook.SplashApplicationContext(MainForm, SplashForm, 0);
 				Application.Run(context);
 				// Released only once the program ends, which also keeps the mutex alive while it runs.
-				complex.ReleaseMutex();
+				mutex.ReleaseMutex();
 			}
 			else
 			{
 				Application.Exit();
 			}
-			complex.Dispose();
+			mutex.Dispose();
 		}
 		private static void SetUserFontEnabled()
 		{
@@ -40,16 +39,15 @@ namespace YouBook.Startup
 			   {
 				   return (b.Name == StringTable.LookupTable.VFrKCi2oL1(4676));
 			   });
-			// IsBusy only records whether the first looked-up font is installed.
-			Downloader.BookDownloader.IsBusy = index >= 0;
+			Downloader.BookDownloader.IsFontInstalled = index >= 0;
 			index = FontList.FindIndex(delegate(FontFamily b)
 			{
-				return (b.Name == Downloader.BookDownloader.InitialText);
+				return (b.Name == Downloader.BookDownloader.FontName);
 			});
-			// When the font named by InitialText is not installed, it is replaced by the second
+			// When the font named by FontName is not installed, it is replaced by the second
 			// looked-up name.
 			if (index < 0)
-				Downloader.BookDownloader.InitialText = StringTable.LookupTable.VFrKCi2oL1(4668);
+				Downloader.BookDownloader.FontName = StringTable.LookupTable.VFrKCi2oL1(4668);
 		}
 	}
 }

@@ -296,7 +296,6 @@ namespace YouBook.UC
                 int nwVal = 0;
                 try
                 {
-                    bool isGreaterThan = BookDownloader.IsBusy;
                     Image nml = Resources.ReadStaues_No;
                     Image moe = Resources.ReadStaues_Yes;
 
@@ -325,9 +324,9 @@ namespace YouBook.UC
                             lbTitle = new DuiLabel();
                             lbTitle.Size = new Size(size.Width - 30, 18);
                             lbTitle.Text = item.Title;
-                            // The title sits higher, at y 2 instead of 6, while the downloader is
-                            // busy.
-                            if (isGreaterThan)
+                            // The title sits higher, at y 2 instead of 6, when the first font
+                            // looked up at start is installed.
+                            if (BookDownloader.IsFontInstalled)
                             {
                                 lbTitle.Location = new Point(3, 2);
                             }
@@ -443,7 +442,7 @@ namespace YouBook.UC
                 }
                 catch (System.Exception e2)
                 {
-                    Utils.SHxjfkAYRH("dLoadList()方法异常", LocalManage.ErrorMessage(e2));
+                    Utils.ReportError("dLoadList()方法异常", LocalManage.ErrorMessage(e2));
                 }
                 Listbox.Items.AddRange(items);
                 oldItems = null;
