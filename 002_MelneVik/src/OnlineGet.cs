@@ -668,12 +668,12 @@ namespace MelneVik
                             {
                                 next = uList[i + 1];
                             }
-                            bool Come = pList.Count >= nSingMaxCount;
+                            bool isFull = pList.Count >= nSingMaxCount;
 
                             // The batch closes when no further undownloaded chapter follows, the
                             // next one is not adjacent, the batch has reached 50 chapters, or a
                             // prev batch has come within three chapters of the book's end.
-                            if (next == null || next.Offset - ch.Offset > 1 || Come || (Direction == Enum_Direction.prev && nNextCount <= 3))
+                            if (next == null || next.Offset - ch.Offset > 1 || isFull || (Direction == Enum_Direction.prev && nNextCount <= 3))
                             {
                                 System.Collections.Generic.List<Chapter> info_list = new System.Collections.Generic.List<Chapter>();
                                 Chapter[] temp = new Chapter[pList.Count];

@@ -104,7 +104,7 @@ namespace YouBook.UC
             for (int i = 0; i < LocalManage.types_str.Count; i++)
             {
                 typeName = LocalManage.types_str[i];
-                this.booksTree1.AddOrSetGroup(typeName, Info.LocalBook1_title, false);
+                this.booksTree1.AddOrSetGroup(typeName, Info.InitialGroupState, false);
             }
             this.booksTree1.RefreshList();
             // Lets the rebuilt list paint before returning to the caller.
@@ -116,7 +116,7 @@ namespace YouBook.UC
         {
             this.main.Refresh("setf2bookinterface",new object[]{2});
         }
-        private void skinPictureBox2_Click(object sender, EventArgs e)
+        private void skinAnimatorImg2_Click(object sender, EventArgs e)
         {
             // With no local books the click does nothing and no sync is announced. Otherwise main
             // is notified before the books are queued.
@@ -257,7 +257,7 @@ namespace YouBook.UC
             this.skinAnimatorImg2.Size = new System.Drawing.Size(76, 18);
             this.skinAnimatorImg2.StartTime = 16;
             this.skinAnimatorImg2.TabIndex = 9;
-            this.skinAnimatorImg2.Click += new System.EventHandler(this.skinPictureBox2_Click);
+            this.skinAnimatorImg2.Click += new System.EventHandler(this.skinAnimatorImg2_Click);
             this.skinAnimatorImg2.MouseEnter += new System.EventHandler(this.skinAnimatorImg2_MouseEnter);
             this.skinAnimatorImg2.MouseLeave += new System.EventHandler(this.skinAnimatorImg2_MouseLeave);
             // 

@@ -224,11 +224,11 @@ namespace YouBook.UC
         /// <summary>
         /// 找到当前item
         /// </summary>
-        /// <param name="b"></param>
+        /// <param name="cmd"></param>
         /// <returns></returns>
-        DuiBaseControl getItemByCmd(string b)
+        DuiBaseControl getItemByCmd(string cmd)
         {
-            int index = getIndexByCmd(b);
+            int index = getIndexByCmd(cmd);
             if (index >= 0)
             {
                 return Listbox.Items[index];
@@ -236,11 +236,11 @@ namespace YouBook.UC
             return null;
         }
 
-        int getIndexByCmd(string b)
+        int getIndexByCmd(string cmd)
         {
             // Relies on CmdList being in the same order as Listbox.Items, so one index addresses
             // both.
-            return CmdList.IndexOf(b);
+            return CmdList.IndexOf(cmd);
         }
 
         /// <summary>
@@ -570,8 +570,8 @@ namespace YouBook.UC
         /// <param name="isreloadList">是否重新加载</param>
         public void Select(string _cmd, bool isreloadList)
         {
-            // The previous row is unhighlighted first. Its progress is not recorded because op is
-            // false.
+            // The previous row is unhighlighted first. Its progress is not recorded because
+            // isSelected is false.
             int olditemIndex = -1;
             if (!string.IsNullOrEmpty(LastCmd))
             {
@@ -596,7 +596,7 @@ namespace YouBook.UC
         /// 选中样式
         /// </summary>
         /// <param name="index"></param>
-        void InitStaus(int index, bool op, bool e, bool i)
+        void InitStaus(int index, bool isSelected, bool readProgress, bool isReload)
         {
             DuiBaseControl DBC = Listbox.Items[index];
             // Rows with fewer than the four expected children are left unstyled.
@@ -605,14 +605,14 @@ namespace YouBook.UC
                 return;
             }
             DuiLabel lbTitle = (DuiLabel)DBC.Controls[0];
-            if (op)
+            if (isSelected)
             {
                 // Semi-transparent highlight (alpha 200).
                 DBC.BackColor = Color.FromArgb(200, 228, 220, 255);
                 Chapter chapter = (Chapter)DBC.Tag;
-                if (e)//是否读进度
+                if (readProgress)//是否读进度
                 {
-                    ReadTo(chapter, BookMd, i);
+                    ReadTo(chapter, BookMd, isReload);
                 }
                 lbTitle.ForeColor = Color.FromArgb(60, 72, 167);
                 lbTitle.Font = new System.Drawing.Font("微软雅黑", 10.2F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(134)));
@@ -702,7 +702,7 @@ namespace YouBook.UC
         /// <summary>
         /// 打开选择筛选器
         /// </summary>
-        private void skinButton1_Click(object sender, EventArgs e)
+        private void btnSelectMenu_Click(object sender, EventArgs e)
         {
             this.SelectMenuItem.Show(this.btnSelectMenu, new Point(-5, this.btnSelectMenu.Size.Height));
         }
@@ -760,7 +760,7 @@ namespace YouBook.UC
         /// <summary>
         /// 排序按钮
         /// </summary>
-        private void skinButton1_Click_1(object sender, EventArgs e)
+        private void btnOrderBy_Click(object sender, EventArgs e)
         {
             // Toggles between ascending and descending, then rebuilds without recording progress.
             switch (OrderType)
@@ -893,7 +893,7 @@ namespace YouBook.UC
             this.btnOrderBy.Size = new System.Drawing.Size(68, 30);
             this.btnOrderBy.TabIndex = 1;
             this.btnOrderBy.UseVisualStyleBackColor = false;
-            this.btnOrderBy.Click += new System.EventHandler(this.skinButton1_Click_1);
+            this.btnOrderBy.Click += new System.EventHandler(this.btnOrderBy_Click);
             // 
             // btnSelectMenu
             // 
@@ -910,7 +910,7 @@ namespace YouBook.UC
             this.btnSelectMenu.Size = new System.Drawing.Size(100, 30);
             this.btnSelectMenu.TabIndex = 0;
             this.btnSelectMenu.UseVisualStyleBackColor = false;
-            this.btnSelectMenu.Click += new System.EventHandler(this.skinButton1_Click);
+            this.btnSelectMenu.Click += new System.EventHandler(this.btnSelectMenu_Click);
             // 
             // SelectMenuItem
             // 

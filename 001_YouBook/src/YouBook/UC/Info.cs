@@ -5,6 +5,6 @@ namespace Tools
         /// <summary>
         /// The fold state a group of the book tree starts in.
         /// </summary>
-        internal const string LocalBook1_title = "open";
+        internal const string InitialGroupState = "open";
     }
 }

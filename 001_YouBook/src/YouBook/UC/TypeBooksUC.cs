@@ -406,8 +406,8 @@ namespace YouBook.UC
                     // getItemInList finds items through this Tag, so every item must carry its
                     // Book here.
                     item.Tag = b;
-                    item.MouseEnter += new EventHandler(panel1_MouseEnter);
-                    item.MouseLeave += new EventHandler(panel1_MouseLeave);
+                    item.MouseEnter += new EventHandler(item_MouseEnter);
+                    item.MouseLeave += new EventHandler(item_MouseLeave);
                     bks[i] = item;
                 }
                 // All items are added in one batch, and then the list redraws once at the end.
@@ -427,7 +427,7 @@ namespace YouBook.UC
         public void setItem(string md)
         {
             DuiBaseControl dui = null;
-            Book b = this.isInBooks(md);
+            Book b = this.getBookInList(md);
             if (b != null)
             {
                 dui = this.getItemInList(b.MD);
@@ -494,7 +494,7 @@ namespace YouBook.UC
         /// </summary>
         /// <param name="md">指定md</param>
         /// <returns></returns>
-        public Book isInBooks(string md)
+        public Book getBookInList(string md)
         {
             Book b;
             // Returns null when the book is not in the current filtered list, either because it
@@ -684,7 +684,7 @@ namespace YouBook.UC
             }
         }
         #region OnMouse
-        private void panel1_MouseLeave(object sender, EventArgs e)
+        private void item_MouseLeave(object sender, EventArgs e)
         {
             DuiBaseControl b = (DuiBaseControl)sender;
             if (b.Controls.Count > 0)
@@ -701,7 +701,7 @@ namespace YouBook.UC
             }
         }
 
-        private void panel1_MouseEnter(object sender, EventArgs e)
+        private void item_MouseEnter(object sender, EventArgs e)
         {
             DuiBaseControl b = (DuiBaseControl)sender;
             if (b.Controls.Count > 0)
