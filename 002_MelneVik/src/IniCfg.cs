@@ -135,12 +135,10 @@ namespace MelneVik
             // the default 40 is kept.
             get 
             {
-                int bb = 1;
-                int cc = 100;
-                if (speed > cc)
-                    speed = cc;
-                else if (speed < bb)
-                    speed = bb;
+                if (speed > 100)
+                    speed = 100;
+                else if (speed < 1)
+                    speed = 1;
                 return speed; 
             }
             set { speed = value; }

@@ -104,10 +104,6 @@ namespace MelneVik
                     {
                         ErrorMessage(ex);
                     }
-                    finally
-                    {
-                        path = "";
-                    }
                 }
             }
         }
@@ -176,7 +172,7 @@ namespace MelneVik
             }
             if (IsZip)
             {
-                byte[] buffur = System.Text.Encoding.UTF8.GetBytes(rawString.ToString());
+                byte[] buffur = System.Text.Encoding.UTF8.GetBytes(rawString);
                 MemoryStream ms = new MemoryStream();
                 // leaveOpen is true so ms stays usable after the GZip stream is disposed;
                 // disposing is what flushes the last compressed bytes, so ms.ToArray must come
@@ -205,7 +201,7 @@ namespace MelneVik
             {
                 // Expects Base64 of gzip data; text that was written while IsZip was false makes
                 // Convert.FromBase64String throw FormatException here.
-                byte[] buffer = Convert.FromBase64String(zippedString.ToString());
+                byte[] buffer = Convert.FromBase64String(zippedString);
                 MemoryStream ms = new MemoryStream(buffer);
                 using (GZipStream zip = new GZipStream(ms, CompressionMode.Decompress))
                 {
@@ -951,8 +947,7 @@ namespace MelneVik
                     // MemoryStream, so the file is closed after loading and not held open by the
                     // Image.
                     FileStream fileStream = File.OpenRead(path);
-                    int byteLen = 0;
-                    byteLen = (int)fileStream.Length;
+                    int byteLen = (int)fileStream.Length;
                     byte[] image = new byte[byteLen];
                     fileStream.Read(image, 0, byteLen);
                     result = Image.FromStream(new MemoryStream(image));

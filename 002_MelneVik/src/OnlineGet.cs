@@ -25,7 +25,6 @@ namespace MelneVik
         {
             update = "";
             status = "";
-            status = "";
             type = "";
             chapter = new System.Collections.Generic.List<Chapter>();
             book = new Book();
@@ -676,9 +675,7 @@ namespace MelneVik
                             if (next == null || next.Offset - ch.Offset > 1 || isFull || (Direction == Enum_Direction.prev && nNextCount <= 3))
                             {
                                 System.Collections.Generic.List<Chapter> info_list = new System.Collections.Generic.List<Chapter>();
-                                Chapter[] temp = new Chapter[pList.Count];
-                                pList.CopyTo(temp);
-                                obj.ChapterList = new System.Collections.Generic.List<Chapter>(temp);                                                                                              
+                                obj.ChapterList = new System.Collections.Generic.List<Chapter>(pList);
                                 switch (Direction)
                                 {
                                     case Enum_Direction.prev:

@@ -48,20 +48,15 @@ namespace Downloader
                 OnlineGet.newBookInfo(md); //更新最新章节
 
                 //以下重点
-                List<ChapterDownObject> dols = null;
-                bool hasDo = false;
-                int cnt = 0;
-
-                dols = OnlineGet.getDownObjectList(md); //新章节 加入 更新列表
-                cnt = dols.Count;
-                if (cnt > 0) hasDo = true;
+                List<ChapterDownObject> dols = OnlineGet.getDownObjectList(md); //新章节 加入 更新列表
+                int cnt = dols.Count;
 
                 StatusBarInfo sbi2 = LocalManage.StatusList[2];
                 sbi2.allCount = 0;
                 sbi2.finishCount = 0;
                 sbi2.ID = "";
                 sbi2.Title = "";
-                if (hasDo)
+                if (cnt > 0)
                 {
                     // Two workers share this book's chapter batches; each batch completion updates
                     // progress, and the book callback runs when all are done.
@@ -125,7 +120,7 @@ namespace Downloader
                         {
                             // Puts the queued chapter object back into the returned list so the
                             // Find below matches it by CMD or Url.
-                            hj.list.ChapterList[0] = (ChapterBasic)cdo.ChapterList[0];
+                            hj.list.ChapterList[0] = cdo.ChapterList[0];
                         }
                     }
                     break;
@@ -244,15 +239,9 @@ namespace Downloader
             BookDownObject bdo = downQueue.Find(delegate(BookDownObject w) { return w.Md == dr.Book.MD; });
             if (bdo != null)
             {
-                List<BookDownObject> bdos;
-                Monitor.Enter(bdos = downQueue);
-                try
+                lock (downQueue)
                 {
                     downQueue.Remove(bdo);
-                }
-                finally
-                {
-                    Monitor.Exit(bdos);
                 }
             }
 
@@ -305,9 +294,7 @@ namespace Downloader
 
             int toadd = mds.Count;
 
-            List<BookDownObject> bdos;
-            Monitor.Enter(bdos = downQueue);
-            try
+            lock (downQueue)
             {
                 int add = 0;
                 for (int i = 0; i < toadd; i++)
@@ -332,10 +319,6 @@ namespace Downloader
                 // Only newly added books raise the book total.
                 sbi3.allCount += add;
             }
-            finally
-            {
-                Monitor.Exit(bdos);
-            }
 
             StartQueue();
         }
@@ -348,9 +331,7 @@ namespace Downloader
             // Only the head of the queue is started, and only if it is not already running, so
             // repeated calls do not launch a second download. The head is checked and marked as
             // downloading under the lock, so two calls close together start it once.
-            List<BookDownObject> bdos;
-            Monitor.Enter(bdos = downQueue);
-            try
+            lock (downQueue)
             {
                 if (downQueue.Count > 0 && !downQueue[0].IsDownloading)
                 {
@@ -360,10 +341,6 @@ namespace Downloader
                     queueThread.QueueWorkItem(new Amib.Threading.Action(DownloadNextBook));
                     queueThread.Start();
                 }
-            }
-            finally
-            {
-                Monitor.Exit(bdos);
             }
         }
 
@@ -376,15 +353,9 @@ namespace Downloader
             BookDownObject bdo = downQueue[0];
             try
             {
-                List<BookDownObject> bdos;
-                Monitor.Enter(bdos = downQueue);
-                try
+                lock (downQueue)
                 {
                     bdo.IsDownloading = true;
-                }
-                finally
-                {
-                    Monitor.Exit(bdos);
                 }
 
                 DownloadBook(bdo.Md);

@@ -351,7 +351,7 @@ namespace YouBook
         /// <returns></returns>
         public DuiBaseControl getGroupByName(string groupName)
         {
-            DuiBaseControl g = null; ;
+            DuiBaseControl g = null;
             if (!string.IsNullOrEmpty(groupName))
             {
                 for (int i = 0; i < Items.Count; i++)
@@ -426,7 +426,7 @@ namespace YouBook
         /// <returns></returns>
         public DuiBaseControl getItemByMdGroup(string md, DuiBaseControl group)
         {
-            DuiBaseControl g = null; ;
+            DuiBaseControl g = null;
             if (!string.IsNullOrEmpty(md) && group != null)
             {
                 int count = group.Controls.Count;
@@ -479,8 +479,7 @@ namespace YouBook
         /// <param name="md"></param>
         public void selectBook(string md)
         {
-            DuiBaseControl item;
-            item = getItemByMd(md);
+            DuiBaseControl item = getItemByMd(md);
             if (item != null)
             {
                 // The old selection is cleared and repainted before the new book is marked, so
@@ -497,8 +496,7 @@ namespace YouBook
         /// <param name="md"></param>
         public void showBookItemStatus(string md)
         {
-            DuiBaseControl item;
-            item = getItemByMd(md);
+            DuiBaseControl item = getItemByMd(md);
             if (item != null)
             {
                 refreshBookItemInfo(item);
@@ -525,7 +523,7 @@ namespace YouBook
                     num = book.ChapterNum - book.lastReadOffSet;
                     if (num > 0)
                     {
-                        norReadLab.Text = (book.ChapterNum - book.lastReadOffSet).ToString();
+                        norReadLab.Text = num.ToString();
                     }
                     else
                     {
@@ -651,8 +649,7 @@ namespace YouBook
                         c.BackgroundImage = YouBook.Properties.Resources.BookBgSelected;
                         lblNum.ForeColor = Color.FromArgb(68, 108, 203);
                         lblName.ForeColor = Color.FromArgb(40, 97, 168);
-                        bool showBookInfo = true;
-                        if (showBookInfo && this.MainForm != null)
+                        if (this.MainForm != null)
                         {
                             this.MainForm.Refresh("SetBookInfo", new object[] { false, tag.Name, false });
                         }

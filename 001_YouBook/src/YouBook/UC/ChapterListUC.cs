@@ -132,7 +132,6 @@ namespace YouBook.UC
             // list is rebuilt with its chapter key list cleared and without recording progress.
             if (_md == BookMd)
             {
-                _md = BookMd;
                 BookMd = "";
                 init(_md, true, false);
             }
@@ -293,7 +292,6 @@ namespace YouBook.UC
                 // CmdList still holds the previous keys here. It is replaced only after the new
                 // rows are added, so getIndexByCmd inside the loop finds positions in oldItems.
                 int lststcount = CmdList.Count;
-                int nwVal = 0;
                 try
                 {
                     Image nml = Resources.ReadStaues_No;
@@ -317,7 +315,6 @@ namespace YouBook.UC
                         }
                         if (DBC == null)
                         {
-                            nwVal++;
                             DBC = new DuiBaseControl();
 
                             #region 标题
@@ -445,7 +442,6 @@ namespace YouBook.UC
                     Utils.ReportError("dLoadList()方法异常", LocalManage.ErrorMessage(e2));
                 }
                 Listbox.Items.AddRange(items);
-                oldItems = null;
                 // From here CmdList matches the rows just added.
                 CmdList = array;
 
@@ -787,11 +783,7 @@ namespace YouBook.UC
         /// 清理所有正在使用的资源。
         /// </summary>
         /// <param name="disposing">如果应释放托管资源，为 true；否则为 false。</param>
-		protected
-
-		override
-
-		void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
             {
@@ -806,9 +798,7 @@ namespace YouBook.UC
         /// 设计器支持所需的方法 - 不要
         /// 使用代码编辑器修改此方法的内容。
         /// </summary>
-        private
-
-		void InitializeComponent()
+        private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ChapterListUC));

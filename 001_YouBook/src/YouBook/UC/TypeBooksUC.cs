@@ -131,11 +131,9 @@ namespace YouBook.UC
                 for (int i = 0; i < ls_bs.Count; i++)
                 {
                     b = ls_bs[i];
-                    DuiBaseControl item;
-                    item = new DuiBaseControl();
+                    DuiBaseControl item = new DuiBaseControl();
                     //图片
-                    DuiPictureBox cover;
-                    cover = new DuiPictureBox();
+                    DuiPictureBox cover = new DuiPictureBox();
                     cover.SizeMode = PictureBoxSizeMode.StretchImage;
                     cover.Image = LocalManage.ReadCorverByKey(b.BKey);
                     cover.MultiImageAnimation = false;
@@ -147,8 +145,7 @@ namespace YouBook.UC
                     cover.Cursor = System.Windows.Forms.Cursors.Hand;
                     cover.MouseClick += new EventHandler<DuiMouseEventArgs>(Item_MouseClick);
                     //作者
-                    DuiLabel author;
-                    author = new DuiLabel();
+                    DuiLabel author = new DuiLabel();
                     author.Size = new Size(80, 21);
                     author.Text = b.Author;
                     author.Location = new Point(10, 89);
@@ -158,8 +155,7 @@ namespace YouBook.UC
                     author.Font = new Font("微软雅黑", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134)));
                     author.TextRenderMode = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
                     //类型
-                    DuiLabel type;
-                    type = new DuiLabel();
+                    DuiLabel type = new DuiLabel();
                     type.Size = new Size(40, 24);
                     type.Text = "【" + b.Type + "】";
                     type.Location = new Point(100, 10);
@@ -169,8 +165,7 @@ namespace YouBook.UC
                     type.TextRenderMode = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
 
                     //标题
-                    DuiLabel title;
-                    title = new DuiLabel();
+                    DuiLabel title = new DuiLabel();
                     title.Size = new Size(180, 24);
                     title.Text = b.Title;
                     title.Location = new Point(140, 10);
@@ -179,8 +174,7 @@ namespace YouBook.UC
                     title.Font = new Font("微软雅黑", 11F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134)));
                     title.TextRenderMode = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
                     //连载完结 图标
-                    DuiLabel stag;
-                    stag = new DuiLabel();
+                    DuiLabel stag = new DuiLabel();
                     stag.Size = new Size(24, 24);
                     stag.Location = new Point(64, 13);
                     stag.BackgroundImageLayout = ImageLayout.Center;
@@ -195,8 +189,7 @@ namespace YouBook.UC
                     }
 
                     //章节
-                    DuiLabel zj;
-                    zj = new DuiLabel();
+                    DuiLabel zj = new DuiLabel();
                     zj.Size = new Size(220, 18);
                     zj.Text = "章节：" + b.ChapterTitle;
                     zj.Location = new Point(100, 35);
@@ -205,8 +198,7 @@ namespace YouBook.UC
                     zj.Font = new Font("微软雅黑", 10F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134)));
                     zj.TextRenderMode = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
                     //阅读进度
-                    DuiLabel scz;
-                    scz = new DuiLabel();
+                    DuiLabel scz = new DuiLabel();
                     scz.Size = new Size(240, 21);
                     scz.Location = new Point(100, 58);
                     scz.TextAlign = ContentAlignment.MiddleLeft;
@@ -231,8 +223,7 @@ namespace YouBook.UC
 
 
                     //全部控件
-                    DuiButton b_readAll;
-                    b_readAll = new DuiButton();
+                    DuiButton b_readAll = new DuiButton();
                     b_readAll.Name = "b_readAll";
                     b_readAll.AdaptImage = false;
                     b_readAll.Location = new Point(100, 85);
@@ -241,16 +232,14 @@ namespace YouBook.UC
                     b_readAll.Tag = b;
                     b_readAll.Cursor = System.Windows.Forms.Cursors.Hand;
                     //全部内部控件1
-                    DuiPictureBox b_readAll_du;
-                    b_readAll_du = new DuiPictureBox();
+                    DuiPictureBox b_readAll_du = new DuiPictureBox();
                     b_readAll_du.Name = "b_readAll_du";
                     b_readAll_du.SizeMode = PictureBoxSizeMode.StretchImage;
                     b_readAll_du.MultiImageAnimation = false;
                     b_readAll_du.Location = new Point(7, 3);
                     b_readAll_du.Cursor = System.Windows.Forms.Cursors.Hand;
                     //全部内部控件2
-                    DuiLabel b_readAll_la;
-                    b_readAll_la = new DuiLabel();
+                    DuiLabel b_readAll_la = new DuiLabel();
                     b_readAll_la.Name = "b_readAll_la";
                     b_readAll_la.Size = new Size(45, 25);
                     b_readAll_la.Location = new Point(26, 1);
@@ -274,8 +263,7 @@ namespace YouBook.UC
                     b_readAll.MouseClick += new EventHandler<DuiMouseEventArgs>(Item_MouseClick);
 
                     //删除控件
-                    DuiButton dele;
-                    dele = new DuiButton();
+                    DuiButton dele = new DuiButton();
                     // The name is the switch key in btn_show_MouseClick and in the hover handlers.
                     // Renaming it disables delete and its hover label.
                     dele.Name = "del_leibie";
@@ -294,8 +282,7 @@ namespace YouBook.UC
                     dele.MouseLeave += new EventHandler(btn_show_MouseLeave);
 
                     //清除全部控件
-                    DuiLabel clean;
-                    clean = new DuiLabel();
+                    DuiLabel clean = new DuiLabel();
                     clean.Size = new Size(220, 18);
                     clean.Text = "清除全部数据";
                     clean.Location = new Point(100, 12);
@@ -309,8 +296,7 @@ namespace YouBook.UC
                     clean.Visible = false;
 
                     //删除控件
-                    DuiButton clean_button;
-                    clean_button = new DuiButton();
+                    DuiButton clean_button = new DuiButton();
                     // The name is the switch key for the clean-data action and its hover label, so
                     // it must match the strings in those handlers.
                     clean_button.Name = "clean_books_all_button";
@@ -329,8 +315,7 @@ namespace YouBook.UC
                     clean_button.MouseLeave += new EventHandler(btn_show_MouseLeave);
 
                     //删除控件
-                    DuiLabel clean2;
-                    clean2 = new DuiLabel();
+                    DuiLabel clean2 = new DuiLabel();
                     clean2.Size = new Size(220, 18);
                     clean2.Text = "清除全部数据";
                     clean2.Location = new Point(100, 35);
@@ -344,8 +329,7 @@ namespace YouBook.UC
                     clean2.Visible = false;
 
                     //导出控件
-                    DuiButton export;
-                    export = new DuiButton();
+                    DuiButton export = new DuiButton();
                     export.Name = "export";
                     export.AdaptImage = false;
                     export.Location = new Point(310, 90);
@@ -362,8 +346,7 @@ namespace YouBook.UC
                     export.MouseLeave += new EventHandler(export_MouseLeave);
 
                     //导出控件
-                    DuiLabel export_label;
-                    export_label = new DuiLabel();
+                    DuiLabel export_label = new DuiLabel();
                     export_label.Size = new Size(140, 18);
                     export_label.Text = "导出Txt|Epub格式";
                     export_label.Location = new Point(180, 89);
@@ -442,14 +425,11 @@ namespace YouBook.UC
                 if (dui.Controls.Count > 6)
                 {
                     //章节
-                    DuiLabel zj;
-                    zj = (DuiLabel)dui.Controls[4];
+                    DuiLabel zj = (DuiLabel)dui.Controls[4];
                     //连载完结 图标
-                    DuiLabel stag;
-                    stag = (DuiLabel)dui.Controls[5];
+                    DuiLabel stag = (DuiLabel)dui.Controls[5];
                     //阅读进度
-                    DuiLabel scz;
-                    scz = (DuiLabel)dui.Controls[6];
+                    DuiLabel scz = (DuiLabel)dui.Controls[6];
                     //重新刷新其内容
                     zj.Text = "章节：" + b.ChapterTitle;
                     // Same unread rule as setList, so a patched entry matches a rebuilt one. For
@@ -496,12 +476,10 @@ namespace YouBook.UC
         /// <returns></returns>
         public Book getBookInList(string md)
         {
-            Book b;
             // Returns null when the book is not in the current filtered list, either because it
             // belongs to another type or because the active filter hides it. ls_bs must already be
             // filled by setMenu before this is called.
-            b = ls_bs.Find(delegate(Book a) { return a.MD == md; });
-            return b;
+            return ls_bs.Find(delegate(Book a) { return a.MD == md; });
         }
 
         /// <summary>
@@ -564,7 +542,6 @@ namespace YouBook.UC
                         // local data is removed. Book fields are read from the Tag object, not
                         // from storage.
                         main.Refresh("Travel", "清理《" + b.Title + "》");
-                        StatusBarInfo item = LocalManage.StatusList[4];
                         main.Refresh("cleanValues", 4, b.Title);
                     }
                     LocalManage.delBook(b);
@@ -585,7 +562,6 @@ namespace YouBook.UC
                     if (main != null)
                     {
                         main.Refresh("Travel", "清理《" + b.Title + "》数据");
-                        StatusBarInfo item = LocalManage.StatusList[5];
                         main.Refresh("cleanValues", 5, b.Title);
                     }
                     // This only clears the stored data; the book entry itself stays. Only
@@ -604,7 +580,7 @@ namespace YouBook.UC
         void btn_show_MouseLeave(object sender, EventArgs e)
         {
             DuiButton sdt = (DuiButton)sender;
-            DuiBaseControl pr = (DuiBaseControl)(sdt).Parent;
+            DuiBaseControl pr = (DuiBaseControl)sdt.Parent;
             if (sdt.Name == "del_leibie")
             {
                 // Index 8 is the clean label that setList places next to the delete button. The
@@ -629,10 +605,10 @@ namespace YouBook.UC
         void btn_show_MouseEnter(object sender, EventArgs e)
         {
             DuiButton sdt = (DuiButton)sender;
-            DuiBaseControl pr = (DuiBaseControl)(sdt).Parent;
+            DuiBaseControl pr = (DuiBaseControl)sdt.Parent;
             if (sdt.Name == "del_leibie")
             {
-                ((DuiButton)sender).Cursor = System.Windows.Forms.Cursors.Hand;
+                sdt.Cursor = System.Windows.Forms.Cursors.Hand;
                 if (pr.Controls.Count >= 9)
                 {
                     DuiLabel control = (DuiLabel)pr.Controls[8];
@@ -665,7 +641,7 @@ namespace YouBook.UC
         void export_MouseLeave(object sender, EventArgs e)
         {
             DuiButton sdt = (DuiButton)sender;
-            DuiBaseControl pr = (DuiBaseControl)(sdt).Parent;
+            DuiBaseControl pr = (DuiBaseControl)sdt.Parent;
             // Index 12 is export_label, so the item needs at least 13 children.
             if (pr.Controls.Count >= 13)
             {
@@ -676,7 +652,7 @@ namespace YouBook.UC
         void export_MouseEnter(object sender, EventArgs e)
         {
             DuiButton sdt = (DuiButton)sender;
-            DuiBaseControl pr = (DuiBaseControl)(sdt).Parent;
+            DuiBaseControl pr = (DuiBaseControl)sdt.Parent;
             if (pr.Controls.Count >= 13)
             {
                 DuiLabel control = (DuiLabel)pr.Controls[12];
