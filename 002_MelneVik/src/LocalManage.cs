@@ -802,7 +802,7 @@ namespace MelneVik
                 string lastType = types_str[types_str.Count - 1];
                 if (type == lastType)
                 {
-                    string _type = string.Join(".", types_str.FindAll(s => s != "其他").ToArray());
+                    string _type = string.Join(".", types_str.FindAll(s => s != lastType).ToArray());
                     result = Books.FindAll(b => !_type.Contains(b.Type));
                 }
                 else
@@ -968,8 +968,7 @@ namespace MelneVik
         };
         /// <summary>
         /// Eight genre groups split on commas, each a dot-joined list of two-character names.
-        /// getByType treats the last entry as the catch-all and excludes "其他" by name, so it must
-        /// stay last.
+        /// getByType treats the last entry, "其他", as the catch-all, so it must stay last.
         /// </summary>
         public static List<string> types_str = new List<string>("玄幻.奇幻,仙侠.武侠,军事.历史,都市.言情.娱乐,游戏.竞技.同人,科幻.灵异.悬疑,校园.职场.耽美,其他".Split(','));
         #region 设置

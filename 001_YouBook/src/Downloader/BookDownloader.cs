@@ -34,8 +34,8 @@ namespace Downloader
             }
             if (cb != null)
             {
-                // Slot 3 tracks books in the queue; slot 2 tracks chapters of the current book.
-                StatusBarInfo sbi = LocalManage.StatusList[3];
+                // updateBook tracks books in the queue; updateChapter the chapters of the current book.
+                StatusBarInfo sbi = LocalManage.StatusList[(int)Status_type.updateBook];
                 sbi.ID = cb.MD;
                 sbi.Title = cb.Title;
                 if (MainForm != null){
@@ -51,7 +51,7 @@ namespace Downloader
                 List<ChapterDownObject> dols = OnlineGet.getDownObjectList(md); //新章节 加入 更新列表
                 int cnt = dols.Count;
 
-                StatusBarInfo sbi2 = LocalManage.StatusList[2];
+                StatusBarInfo sbi2 = LocalManage.StatusList[(int)Status_type.updateChapter];
                 sbi2.allCount = 0;
                 sbi2.finishCount = 0;
                 sbi2.ID = "";
@@ -97,7 +97,7 @@ namespace Downloader
         /// </summary>
         private static void EndWithNothingNew(string md)
         {
-            LocalManage.StatusList[2].finishCount = 0;
+            LocalManage.StatusList[(int)Status_type.updateChapter].finishCount = 0;
             DownResult dr = new DownResult();
             dr.Book.MD = md;
             dr.count = -1;
@@ -195,7 +195,7 @@ namespace Downloader
             // Saves the chapter list after every batch, so progress survives an interruption
             // between batches.
             LocalManage.saveCsByKey(dr.Book.BKey, dr.Book.ChapterList);
-            StatusBarInfo sbi2 = LocalManage.StatusList[2];
+            StatusBarInfo sbi2 = LocalManage.StatusList[(int)Status_type.updateChapter];
             // dr.count is how many chapters the batch covered, not how many were saved.
             sbi2.finishCount += dr.count;
             if (dr.chapter != null)
@@ -212,8 +212,8 @@ namespace Downloader
         {
             DownResult dr = (DownResult)state;
 
-            StatusBarInfo sbi2 = LocalManage.StatusList[2];
-            StatusBarInfo sbi3 = LocalManage.StatusList[3];
+            StatusBarInfo sbi2 = LocalManage.StatusList[(int)Status_type.updateChapter];
+            StatusBarInfo sbi3 = LocalManage.StatusList[(int)Status_type.updateBook];
 
             sbi3.finishCount += 1;
             // Not atomic as a whole: the sum is computed before the exchange, so two callers
@@ -315,7 +315,7 @@ namespace Downloader
                     }
                 }
 
-                StatusBarInfo sbi3 = LocalManage.StatusList[3];
+                StatusBarInfo sbi3 = LocalManage.StatusList[(int)Status_type.updateBook];
                 // Only newly added books raise the book total.
                 sbi3.allCount += add;
             }

@@ -379,8 +379,8 @@ namespace YouBook.UC
                             DBC.Controls.Add(lbTime);//读到标记
                             DBC.Controls.Add(ReadStaues);
 
-                            DBC.Size = new Size(size.Width - 30, 40);
-                            DBC.Location = new Point(15, i * 40);
+                            DBC.Size = new Size(size.Width - 30, size.Height);
+                            DBC.Location = new Point(15, i * size.Height);
                             DBC.Tag = item;
 
                             DBC.MouseEnter += new EventHandler(DBC_MouseEnter);
@@ -469,7 +469,7 @@ namespace YouBook.UC
                     {
                         // Number of whole 40-pixel rows that fit. For example, a height of 384
                         // gives 9.6, which floors to 9.
-                        double len_ = (float)this.Listbox.Height / (float)40;
+                        double len_ = (float)this.Listbox.Height / size.Height;
                         int itemCount2 = (int)Math.Floor(len_);
                         if (itemIndex >= CmdList.Count)
                         {
@@ -478,21 +478,21 @@ namespace YouBook.UC
                         int y02 = itemIndex - itemCount2;
                         // ListTop is a negative pixel offset. For item 20 with 9 visible rows,
                         // max_y is -800 (item at the top) and min_y is -440 (item at the bottom).
-                        int max_y = -40 * itemIndex;
-                        int min_y = -40 * y02;
+                        int max_y = -size.Height * itemIndex;
+                        int min_y = -size.Height * y02;
                         if (y0 > min_y || y0 < max_y)//判断当前滚动条的值是否合法
                         {
                             // With those numbers, if the item is below the view, y0 becomes -760,
                             // which leaves the row before it at the top.
                             if (y0 > min_y)
                             {
-                                y0 = (-40 * (itemIndex - 1));
+                                y0 = (-size.Height * (itemIndex - 1));
                             }
                             // With those numbers, if the item is above the view, y0 becomes -480,
                             // placing it near the bottom.
                             if (y0 < max_y)
                             {
-                                y0 = -40 * (y02 + 1);
+                                y0 = -size.Height * (y02 + 1);
                             }
                             // Clamps so the list never scrolls above its first row, nor past the
                             // point where the last two rows remain.
@@ -500,9 +500,9 @@ namespace YouBook.UC
                             {
                                 y0 = 0;
                             }
-                            if (y0 < (CmdList.Count - 2) * -40)
+                            if (y0 < (CmdList.Count - 2) * -size.Height)
                             {
-                                y0 = (CmdList.Count - 2) * -40;
+                                y0 = (CmdList.Count - 2) * -size.Height;
                             }
                         }
                     }

@@ -542,7 +542,7 @@ namespace YouBook.UC
                         // local data is removed. Book fields are read from the Tag object, not
                         // from storage.
                         main.Refresh("Travel", "清理《" + b.Title + "》");
-                        main.Refresh("cleanValues", 4, b.Title);
+                        main.Refresh("cleanValues", (int)Status_type.del, b.Title);
                     }
                     LocalManage.delBook(b);
 
@@ -562,7 +562,7 @@ namespace YouBook.UC
                     if (main != null)
                     {
                         main.Refresh("Travel", "清理《" + b.Title + "》数据");
-                        main.Refresh("cleanValues", 5, b.Title);
+                        main.Refresh("cleanValues", (int)Status_type.clean, b.Title);
                     }
                     // This only clears the stored data; the book entry itself stays. Only
                     // cleanBook is sent afterwards, not the type refresh.
