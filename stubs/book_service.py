@@ -40,7 +40,7 @@ from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qsl, urlsplit
 
 # The separator the client splits chapter replies on: the hidden string table's token for offset
-# 940 (see "Hidden strings" in GAPS.md).
+# 940 (see 001_YouBook/src/YouBook/LookupTable.cs).
 SEPARATOR = "#940"
 PAGE_SIZE = 2
 DEFAULT_PORT = 8090

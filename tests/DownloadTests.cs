@@ -17,7 +17,7 @@ using YouBook;
 namespace Tests
 {
     /// <summary>
-    /// Issue 5: adding a book from the search and updating shelf books download chapter texts.
+    /// Adding a book from the search and updating shelf books download chapter texts.
     /// </summary>
     public class DownloadTests
     {

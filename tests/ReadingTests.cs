@@ -16,7 +16,7 @@ using YouBook;
 namespace Tests
 {
     /// <summary>
-    /// Issue 6: reading a shelf book: the chapter list, the chapter text, the progress kept, 换源.
+    /// Reading a shelf book: the chapter list, the chapter text, the progress kept, 换源.
     /// </summary>
     public class ReadingTests
     {
