@@ -1,4 +1,4 @@
-# Stands in for the online book service that 002_MelneVik/src/OnlineGet.cs talks to, which cannot
+# Stands in for the online book service that MelneVik/OnlineGet.cs talks to, which cannot
 # be reached here. Python 3 standard library only.
 #
 # Usage: python3 stubs/book_service.py [port] [catalogue.json]
@@ -40,7 +40,7 @@ from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qsl, urlsplit
 
 # The separator the client splits chapter replies on: the hidden string table's token for offset
-# 940 (see 001_YouBook/src/YouBook/LookupTable.cs).
+# 940 (see YouBook/YouBook/LookupTable.cs).
 SEPARATOR = "#940"
 PAGE_SIZE = 2
 DEFAULT_PORT = 8090

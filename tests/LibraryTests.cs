@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The library's jobs (002_MelneVik): the shelf and chapters on disk, the ini settings, the
+    /// The library's jobs (MelneVik): the shelf and chapters on disk, the ini settings, the
     /// genre groups, the thread helper and the grouping of chapters into download requests.
     /// </summary>
     public class LibraryTests
