@@ -54,15 +54,14 @@ namespace YouBook.UC
                 {
                     if (data != null && data.Length > 0)
                     {
-                        string bookid = data[0].ToString();
-                        string type = "";
-                        // An empty book id rebuilds every group instead of updating one book.
-                        if (string.IsNullOrEmpty(bookid))
+                        string groupName = data[0].ToString();
+                        // An empty group name rebuilds every group instead of updating one.
+                        if (string.IsNullOrEmpty(groupName))
                         {
                             this.createGroup();
                             return;
                         }
-                        this.booksTree1.AddOrSetGroup(bookid, type, true);
+                        this.booksTree1.AddOrSetGroup(groupName, "", true);
                     }
                 }
                 else if (key == "setBookItemIsDown")
